@@ -1,0 +1,7 @@
+namespace EldaTro.Sdk.Configuration;
+
+public enum EldaTroClientMode
+{
+    ApiKey,
+    PassportBearer,
+}

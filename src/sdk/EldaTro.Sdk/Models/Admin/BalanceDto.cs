@@ -1,0 +1,15 @@
+using System.Text.Json.Serialization;
+
+namespace EldaTro.Sdk.Models.Admin;
+
+public sealed class BalanceDto
+{
+    [JsonPropertyName("currency")]
+    public string Currency { get; set; } = string.Empty;
+
+    [JsonPropertyName("available")]
+    public decimal Available { get; set; }
+
+    [JsonPropertyName("pending")]
+    public decimal Pending { get; set; }
+}

@@ -1,0 +1,10 @@
+namespace EldaTro.Sdk.Models.Common;
+
+public enum OrderStatus
+{
+    Pending,
+    Paid,
+    Released,
+    Refunded,
+    Failed,
+}

@@ -1,0 +1,21 @@
+using System.Text.Json.Serialization;
+
+namespace EldaTro.Sdk.Models.Common;
+
+public sealed class OrderStatusResponse
+{
+    [JsonPropertyName("id")]
+    public Guid Id { get; set; }
+
+    [JsonPropertyName("externalOrderId")]
+    public string ExternalOrderId { get; set; } = string.Empty;
+
+    [JsonPropertyName("amount")]
+    public decimal Amount { get; set; }
+
+    [JsonPropertyName("currency")]
+    public string Currency { get; set; } = string.Empty;
+
+    [JsonPropertyName("status")]
+    public OrderStatus Status { get; set; }
+}
