@@ -1,5 +1,3 @@
-using Microsoft.Extensions.Configuration;
-using Microsoft.Extensions.DependencyInjection;
 using EldaTro.Sdk.Abstractions;
 using EldaTro.Sdk.Models.Common;
 
@@ -12,28 +10,12 @@ public sealed class EldaTroClientConfigurationTests
     [InlineData("true", "ApiKey")]
     public async Task UnconfiguredClientThrowsAndSendsNothing(string enabled, string mode)
     {
-        var handler = new RecordingHandler();
-        var configuration = new ConfigurationBuilder()
-            .AddInMemoryCollection(new Dictionary<string, string?> { ["EldaTro:Enabled"] = enabled, ["EldaTro:Mode"] = mode })
-            .Build();
-        var services = new ServiceCollection().AddEldaTroSdk(configuration);
-        services.ConfigureHttpClientDefaults(b => b.ConfigurePrimaryHttpMessageHandler(() => handler));
-        var client = services.BuildServiceProvider().GetRequiredService<IEldaTroClient>();
+        var handler = new StubHandler(_ => new HttpResponseMessage(System.Net.HttpStatusCode.OK));
+        var client = GatewayFixture.Resolve<IEldaTroClient>(new() { ["EldaTro:Enabled"] = enabled, ["EldaTro:Mode"] = mode }, handler);
 
         Assert.False(client.IsConfigured);
         await Assert.ThrowsAsync<EldaTroException>(() => client.CreateOrderAsync(
             new CreateOrderRequest { ExternalOrderId = "x", Amount = 1m, Currency = "USD" }));
         Assert.Equal(0, handler.Requests);
-    }
-
-    private sealed class RecordingHandler : HttpMessageHandler
-    {
-        public int Requests { get; private set; }
-
-        protected override Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken ct)
-        {
-            Requests++;
-            return Task.FromResult(new HttpResponseMessage(System.Net.HttpStatusCode.OK));
-        }
     }
 }
