@@ -111,6 +111,9 @@ async Task<GatewayOrder> AddOrderAsync(HttpContext context, string externalOrder
     return order;
 }
 
+IResult CallersOrder(HttpContext c, Guid orderId)
+    => orders.FirstOrDefault(o => o.Id == orderId && o.ApplicationId == Caller(c)) is { } order ? Results.Ok(order) : Results.NotFound();
+
 // A Paid order can be released or refunded; applicationId null lets an admin act on any order.
 async Task<IResult> SettleAsync(Guid orderId, Guid? applicationId, OrderStatus to)
 {
@@ -203,8 +206,7 @@ app.MapPost("api/exchange/convert", (ConvertRequest request) =>
 
 app.MapPost("api/orders", async (HttpContext c, CreateOrderRequest request)
     => Results.Ok(await AddOrderAsync(c, request.ExternalOrderId, request.Amount, request.Currency, OrderStatus.Pending)));
-app.MapGet("api/orders/{orderId:guid}", (HttpContext c, Guid orderId)
-    => orders.FirstOrDefault(o => o.Id == orderId && o.ApplicationId == Caller(c)) is { } order ? Results.Ok(order) : Results.NotFound());
+app.MapGet("api/orders/{orderId:guid}", CallersOrder);
 app.MapGet("api/orders/external/{externalOrderId}", (HttpContext c, string externalOrderId)
     => orders.LastOrDefault(o => o.ExternalOrderId == externalOrderId && o.ApplicationId == Caller(c)) is { } order ? Results.Ok(order) : Results.NotFound());
 app.MapGet("api/orders", (HttpContext c, int page, int pageSize, OrderStatus? status, DateTime? fromUtc, DateTime? toUtc, string? externalOrderId)
@@ -213,8 +215,7 @@ app.MapGet("api/orders", (HttpContext c, int page, int pageSize, OrderStatus? st
         && (fromUtc is null || o.CreatedAtUtc >= fromUtc.Value.ToUniversalTime())
         && (toUtc is null || o.CreatedAtUtc <= toUtc.Value.ToUniversalTime())
         && (externalOrderId is null || o.ExternalOrderId == externalOrderId)), page, pageSize));
-app.MapPost("api/orders/{orderId:guid}/reconcile", (HttpContext c, Guid orderId)
-    => orders.FirstOrDefault(o => o.Id == orderId && o.ApplicationId == Caller(c)) is { } order ? Results.Ok(order) : Results.NotFound());
+app.MapPost("api/orders/{orderId:guid}/reconcile", CallersOrder);
 
 // ---------- Card rail ----------
 
