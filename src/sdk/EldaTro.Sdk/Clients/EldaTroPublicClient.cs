@@ -14,7 +14,7 @@ namespace EldaTro.Sdk.Clients;
 
 /// <summary>
 /// Anonymous client for the gateway's public read endpoints. The HttpClient instance is
-/// expected to consist of a TypedClient or named-client definition rooted at the gateway
+/// expected to come from a typed-client or named-client registration rooted at the gateway
 /// base URL — the SDK does not stamp auth headers per-call. Use
 /// <see cref="IEldaTroMerchantClient"/> for the merchant-scoped surface.
 /// </summary>
